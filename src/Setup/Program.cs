@@ -1,0 +1,17 @@
+using System.Windows.Forms;
+
+namespace Setup
+{
+    /// <summary>
+    /// Numbering starts at 1, so default(Language) matches no member.
+    /// </summary>
+    public enum Language
+    {
+        /// <summary>
+        /// Stored numbers are read back; never renumber existing members.
+        /// </summary>
+        en=1,
+        zh_CN=2,
+        zh_CHT=3
+    }
+}
