@@ -109,11 +109,13 @@ namespace Setup
         /// <param name="ConnString">连接字符串</param>
         /// <param name="DatabaseName">数据库名称</param>
         /// <param name="Sql">SQL语句</param>
-        public static void ExecuteSql(string ConnString, string DatabaseName, string Sql)
+        /// <param name="Parameters">参数</param>
+        public static void ExecuteSql(string ConnString, string DatabaseName, string Sql, params SqlParameter[] Parameters)
         {
             using (SqlConnection conn = new SqlConnection(ConnString))
             {
                 SqlCommand st = new SqlCommand(Sql, conn);
+                st.Parameters.AddRange(Parameters);
                 st.Connection.Open();
                 st.Connection.ChangeDatabase(DatabaseName);
                 try

@@ -14,4 +14,17 @@ namespace Setup
         zh_CN=2,
         zh_CHT=3
     }
+
+    static class Program
+    {
+        /// <summary>
+        /// 程序入口
+        /// </summary>
+        [System.STAThread]
+        static void Main()
+        {
+            Application.EnableVisualStyles();
+            Application.Run(new SetupForm());
+        }
+    }
 }
