@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -16,11 +17,11 @@ namespace Setup.Tests
         public static string Target()
         {
             Run.IsCreateTargetPath = Run.IsCreateDesktopShortcut = Run.IsCreateProgramsShortcut = Run.IsWriteRegistry = false;
-            Run.InstallDirs = new System.Collections.Generic.List<string>();
-            Run.InstallFiles = new System.Collections.Generic.List<string>();
-            Run.DesktopShortcuts = new System.Collections.Generic.List<string>();
-            Run.ProgramsShortcuts = new System.Collections.Generic.List<string>();
-            Run.RegistryKeys = new System.Collections.Generic.List<RegistryKeyInfo>();
+            Run.InstallDirs = new List<string>();
+            Run.InstallFiles = new List<string>();
+            Run.DesktopShortcuts = new List<string>();
+            Run.ProgramsShortcuts = new List<string>();
+            Run.RegistryKeys = new List<RegistryKeyInfo>();
             Run.TargetPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")) + "/";
             return Run.TargetPath;
         }
