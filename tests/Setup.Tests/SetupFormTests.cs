@@ -14,6 +14,8 @@ namespace Setup.Tests
         private readonly string target = Fresh.Target();
         private readonly Timer closer = new Timer { Interval = 100 };
         private readonly HashSet<Form> messages = new HashSet<Form>();
+        // Mono 把设计器的根窗体留在 OpenForms 里:只算测试中打开的窗体
+        private readonly List<Form> before = Application.OpenForms.Cast<Form>().ToList();
 
         public SetupFormTests()
         {
@@ -26,7 +28,7 @@ namespace Setup.Tests
             form.txtDatabase.Text = "SWSchool";
             closer.Tick += delegate
             {
-                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f != form).ToList())
+                foreach (Form box in Application.OpenForms.Cast<Form>().Except(before).Where(f => f != form).ToList())
                 {
                     box.Close();
                     messages.Add(box);
