@@ -243,15 +243,15 @@ END";
                 if (Directory.Exists(DirectoryPath))
                 {
                     DirectoryInfo dirInfo = new DirectoryInfo(DirectoryPath);
-                    if (dirInfo.Attributes == FileAttributes.ReadOnly)
+                    if ((dirInfo.Attributes & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
                     {
-                        dirInfo.Attributes = FileAttributes.Normal;     //读写权限
+                        dirInfo.Attributes &= ~FileAttributes.ReadOnly;     //读写权限
                     }
 
                     DirectorySecurity dirSec = dirInfo.GetAccessControl();
-                    dirSec.AddAccessRule(new FileSystemAccessRule("Everyone", FileSystemRights.FullControl, InheritanceFlags.ContainerInherit, PropagationFlags.None, AccessControlType.Allow));
-                    FileSystemAccessRule FileInherit = new FileSystemAccessRule("Everyone",
-                            FileSystemRights.FullControl, InheritanceFlags.ObjectInherit | InheritanceFlags.ContainerInherit,
+                    dirSec.AddAccessRule(new FileSystemAccessRule("IIS_IUSRS", FileSystemRights.Modify, InheritanceFlags.ContainerInherit, PropagationFlags.None, AccessControlType.Allow));
+                    FileSystemAccessRule FileInherit = new FileSystemAccessRule("IIS_IUSRS",
+                            FileSystemRights.Modify, InheritanceFlags.ObjectInherit | InheritanceFlags.ContainerInherit,
                             PropagationFlags.InheritOnly, AccessControlType.Allow);
                     dirSec.AddAccessRule(FileInherit);
 
@@ -275,13 +275,13 @@ END";
                 if (File.Exists(FilePath))
                 {
                     FileInfo di = new FileInfo(FilePath);
-                    if (di.Attributes == FileAttributes.ReadOnly)
+                    if ((di.Attributes & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
                     {
-                        di.Attributes = FileAttributes.Normal;     //读写权限
+                        di.Attributes &= ~FileAttributes.ReadOnly;     //读写权限
                     }
 
                     FileSecurity fileSec = di.GetAccessControl();
-                    fileSec.AddAccessRule(new FileSystemAccessRule("Everyone", FileSystemRights.FullControl, AccessControlType.Allow));
+                    fileSec.AddAccessRule(new FileSystemAccessRule("IIS_IUSRS", FileSystemRights.Read, AccessControlType.Allow));
                     di.SetAccessControl(fileSec);
                 }
             }
@@ -379,6 +379,10 @@ END";
                 catch
                 {
 
+                }
+                finally
+                {
+                    p.Dispose();
                 }
             }
         }

@@ -62,7 +62,7 @@ namespace Setup
             }
             catch
             {
-
+                throw;
             }
         }
 
