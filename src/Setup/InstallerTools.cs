@@ -324,15 +324,13 @@ END";
             Run.RegistryKeys.Add(key);
 
             //写注册表当前用户
-            RegistryKey r = Registry.CurrentUser;
-            r = Registry.CurrentUser.CreateSubKey(string.Format(@"Software\{0}{1}", Config.SoftName, Config.VersionID));
+            RegistryKey r = Registry.CurrentUser.CreateSubKey(string.Format(@"Software\{0}{1}", Config.SoftName, Config.VersionID));
             r.SetValue("Version", Config.VersionID);
             r.SetValue("UnXmlPath", Run.TargetPath + "UnInstall.config");
             r.SetValue("UpdateMinute", 2 * 60);         //更新周期,单位分钟
             r.Close();
 
             //写注册表卸载信息
-            r = Registry.LocalMachine;
             r = Registry.LocalMachine.CreateSubKey(string.Format(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{0}{1}", Config.SoftName, Config.VersionID));
             r.SetValue("DisplayIcon", Run.TargetPath + @"Images\ICO.ico");
             r.SetValue("DisplayName", string.Format("{0} {1}", Config.SoftName, Config.VersionID));
@@ -394,12 +392,10 @@ END";
         /// </summary>
         public static void DeleteRegistryKey()
         {
-            RegistryKey r = Registry.CurrentUser;
-            r = Registry.CurrentUser.CreateSubKey(@"Software");
+            RegistryKey r = Registry.CurrentUser.CreateSubKey(@"Software");
             r.DeleteSubKey(string.Format("{0}{1}", Config.SoftName, Config.VersionID));
             r.Close();
 
-            r = Registry.LocalMachine;
             r = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall");
             r.DeleteSubKey(string.Format("{0}{1}", Config.SoftName, Config.VersionID));
             r.Close();

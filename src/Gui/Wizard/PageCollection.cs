@@ -35,8 +35,7 @@ namespace Gui.Wizard
 
         public int Add(WizardPage value)
         {
-            int i = List.Add(value);
-            return i;
+            return List.Add(value);
         }
 
         public void AddRange(WizardPage[] pages)
