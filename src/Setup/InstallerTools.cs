@@ -274,15 +274,15 @@ END";
             {
                 if (File.Exists(FilePath))
                 {
-                    FileInfo di = new FileInfo(FilePath);
-                    if ((di.Attributes & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
+                    FileInfo fileInfo = new FileInfo(FilePath);
+                    if ((fileInfo.Attributes & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
                     {
-                        di.Attributes &= ~FileAttributes.ReadOnly;     //读写权限
+                        fileInfo.Attributes &= ~FileAttributes.ReadOnly;     //读写权限
                     }
 
-                    FileSecurity fileSec = di.GetAccessControl();
+                    FileSecurity fileSec = fileInfo.GetAccessControl();
                     fileSec.AddAccessRule(new FileSystemAccessRule("IIS_IUSRS", FileSystemRights.Read, AccessControlType.Allow));
-                    di.SetAccessControl(fileSec);
+                    fileInfo.SetAccessControl(fileSec);
                 }
             }
             catch
